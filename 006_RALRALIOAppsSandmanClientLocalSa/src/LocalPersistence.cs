@@ -42,6 +42,7 @@ namespace RALRALIO.Apps.Sandman.Client.LocalSandman
 
         public static void GrantFileWriteAccess(String filename)
         {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT) return; // no Windows access lists
             var sid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
             var rule = new FileSystemAccessRule(sid,
                 FileSystemRights.Write, AccessControlType.Allow);
@@ -53,6 +54,7 @@ namespace RALRALIO.Apps.Sandman.Client.LocalSandman
 
         private static void GrantDirectoryWriteAccess(String dirname)
         {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT) return; // no Windows access lists
             var sid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
             var rule = new FileSystemAccessRule(sid,
                 FileSystemRights.Write, AccessControlType.Allow);

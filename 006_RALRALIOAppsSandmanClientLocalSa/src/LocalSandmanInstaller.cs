@@ -2,7 +2,6 @@ using System;
 using System.Configuration.Install;
 using System.ComponentModel;
 using RALRALIO.Utils.UpdateUtils;
-using RALRALIO.Utils.Reactive;
 using RALRALIO.Utils.InstallUtils;
 using RALRALIO.Utils.Licensing;
 using RALRALIO.Utils.PowerScheme;

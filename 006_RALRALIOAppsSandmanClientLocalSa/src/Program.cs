@@ -9,9 +9,7 @@ using System.Reactive.Subjects;
 
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
-using System.Reactive.Windows.Forms;
 
-using RALRALIO.Utils.Reactive;
 
 using RALRALIO.Utils.PowerScheme;
 using RALRALIO.Controllers.PowerScheme.Controllers;
@@ -55,11 +53,11 @@ namespace RALRALIO.Apps.Sandman.Client.LocalSandman
                         if (usesLicense)
                         {
                             LicenseCheckResult licenseResult = LicenseChecker.LicenseChecksOut();
-                            if (licenseResult.Accept == LicenseAccept.LICENSED)
+                            if (licenseResult.Accept == LicenseAccept.Accept)
                             {
                                 RunProgram(true);
                             }
-                            else if (licenseResult.Accept == LicenseAccept.STARTUP_ERROR)
+                            else if (licenseResult.Accept == LicenseAccept.AcceptWithWarning)
                             {
                                 MessageBox.Show("The RALRALIO PC scheduler tried to reach the license server, but got the following error: \n\n" + licenseResult.Message + "\n\nThe RALRALIO PC Scheduler will start, but if this problem continues, please contact us at support@pcscheduler.example.", "License warning");
                                 RunProgram(true);

@@ -1,5 +1,4 @@
 using System;
-using RALRALIO.Utils.IO;
 using System.Collections;
 using System.Windows.Forms;
 using RALRALIO.Utils.PowerScheme;
@@ -7,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using RALRALIO.Utils;
 using Newtonsoft.Json;
-using RALRALIO.Utils.TransactionalStorage;
 
 namespace RALRALIO.Controllers.PowerScheme {
 	public abstract class DowntimeSuggester {

@@ -17,7 +17,7 @@ namespace RALRALIO.Utils.ErrorReporting {
         /// Puts version, process name, OS and runtime details, then each extra line, ahead of the
         /// exception text.
         /// </summary>
-        public static string ErrorMessage(Exception e, string ralralioVersion, bool userVisible, params string[] otherInfo) {
+        public static string ErrorMessage(Exception e, string ralralioVersion, bool userVisible = false, params string[] otherInfo) {
             string procName = "";
             try {
                 // If the process name can't be read, the report still builds, with an empty

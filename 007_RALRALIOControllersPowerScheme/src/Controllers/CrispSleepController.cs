@@ -6,7 +6,6 @@ using Newtonsoft.Json;
 using RALRALIO.Utils;
 using RALRALIO.Utils.GUI;
 using RALRALIO.Utils.PowerScheme;
-using RALRALIO.Utils.TransactionalStorage;
 using Utils.MessageBoxExLib;
 
 namespace RALRALIO.Controllers.PowerScheme.Controllers {

@@ -1,6 +1,5 @@
 using System;
 
-using RALRALIO.Utils.IO;
 using System.Collections.Generic;
 using RALRALIO.Utils;
 using System.Linq;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using RALRALIO.Utils.PowerScheme;
-using RALRALIO.Utils.TransactionalStorage;
 using Newtonsoft.Json;
 
 namespace RALRALIO.Controllers.PowerScheme.Worktime {

@@ -6,7 +6,6 @@ using RALRALIO.Controllers.PowerScheme.OutlookSync;
 using Microsoft.Office.Interop.Outlook;
 using RALRALIO.Utils.PowerScheme;
 using RALRALIO.Utils;
-using RALRALIO.Controllers.PowerScheme.Menu;
 
 namespace RALRALIO.Controllers.PowerScheme.Worktime {
     /// <summary>

@@ -6,7 +6,7 @@ namespace RALRALIO.Utils.Fan.Chips
     /// Monitoring chip reached through index port 0x295 and data port 0x296; every register access
     /// goes through the shared DeviceIO.
     /// </summary>
-    public class IT8716F : HWMonitor.HWMonitor
+    public class IT8716F : HWMonitor
     {
         public IT8716F() : base(0x295, 0x296)
         {
