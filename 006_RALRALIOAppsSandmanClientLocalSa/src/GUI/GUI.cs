@@ -105,10 +105,8 @@ namespace RALRALIO.Apps.Sandman.Client.GUI
                 table.Controls.Add(onMinute, 2, row);
                 table.Controls.Add(offHour, 3, row);
                 table.Controls.Add(offMinute, 4, row);
-                foreach (var box in new[] { onHour, onMinute })
-                    box.SelectedIndexChanged += (s, e) => Pick(new TimeSpan(Selected(onHour), Selected(onMinute), 0), Interval.End);
-                foreach (var box in new[] { offHour, offMinute })
-                    box.SelectedIndexChanged += (s, e) => Pick(Interval.Start, new TimeSpan(Selected(offHour), Selected(offMinute), 0));
+                foreach (var box in new[] { onHour, onMinute, offHour, offMinute })
+                    box.SelectedIndexChanged += (s, e) => Pick(s == onHour || s == onMinute);
             }
 
             private static ComboBox NewBox()
@@ -128,10 +126,12 @@ namespace RALRALIO.Apps.Sandman.Client.GUI
                 Offer();
             }
 
-            private void Pick(TimeSpan start, TimeSpan end)
+            private void Pick(bool powerOn)
             {
                 if (refreshing)
                     return;
+                var start = powerOn ? new TimeSpan(Selected(onHour), Selected(onMinute), 0) : Interval.Start;
+                var end = powerOn ? Interval.End : new TimeSpan(Selected(offHour), Selected(offMinute), 0);
                 var picked = new DailyInterval(start, end);
                 if (DailyIntervalUtils.AllowableStart(start, picked) && DailyIntervalUtils.AllowableEnd(end, picked))
                     Interval = picked;
