@@ -116,7 +116,7 @@ namespace RALRALIO.Utils.UpdateUtils {
                     using(var client = new FTPSClient()) {
                         var now = DateTime.Now;
                         client.Connect( errorHost, new NetworkCredential( errorUser, errorPassword ), ESSLSupportMode.All );
-                        var name = ComputerID() + "_" + now.ToShortDateString() + "_" + now.ToShortTimeString();
+                        var name = ( ComputerID() + "_" + now.ToShortDateString() + "_" + now.ToShortTimeString() ).Replace( '/', '-' ); // a date with slashes names no folder
                         using(var fs = client.PutFile( name ))
                         using(var sw = new StreamWriter( fs )){
                             sw.Write( msg );

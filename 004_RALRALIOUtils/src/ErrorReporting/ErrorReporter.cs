@@ -46,7 +46,7 @@ namespace RALRALIO.Utils.ErrorReporting {
                         // The file name is built from the machine ID and the local short date and
                         // time, so two reports from one machine within the same minute get the
                         // same name.
-                        string name = ComputerID() + "_" + ts.ToShortDateString() + "_" + ts.ToShortTimeString();
+                        string name = (ComputerID() + "_" + ts.ToShortDateString() + "_" + ts.ToShortTimeString()).Replace('/', '-'); // a date with slashes names no folder
                         using (Stream putStream = client.PutFile(name))
                         using (StreamWriter sw = new StreamWriter(putStream)) {
                             sw.Write(msg);

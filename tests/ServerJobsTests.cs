@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Linq;
+using Ionic.Zip;
+using RALRALIO.Utils.ErrorReporting;
+using RALRALIO.Utils.InstallUtils;
+using RALRALIO.Utils.Licensing;
+using RALRALIO.Utils.UpdateUtils;
+using Xunit;
+
+namespace RALRALIO.Tests
+{
+    [Collection("machine state")]
+    public class ServerJobsTests
+    {
+        [Fact]
+        public void LicensedCopyIsRefusedWithTheServersMessage()
+        {
+            LicenseChecker.InitPersistDir();
+            LicenseChecker.InitFiles(new License(true, LicenseUtils.ConvertToLicenseHash("0102030405060708092D"), "uid"));
+            try
+            {
+                Assert.True(LicenseChecker.UsesLicense());
+                var result = LicenseChecker.LicenseChecksOut();
+                Assert.Equal(LicenseAccept.Reject, result.Accept);
+                Assert.Contains("not valid", result.Message);
+            }
+            finally
+            {
+                LicenseChecker.RemovePersistence();
+            }
+        }
+
+        [Fact]
+        public void ErrorReportsLandOnTheirSites()
+        {
+            var reporterSite = StandIns.Folder("ftp", "errors-reporter");
+            var updaterSite = StandIns.Folder("ftp", "errors-updater");
+            var reporterBefore = Directory.GetFiles(reporterSite);
+            var updaterBefore = Directory.GetFiles(updaterSite);
+            var marker = Guid.NewGuid().ToString();
+
+            Assert.True(ErrorReporter.ErrorLogger()(ErrorReporter.ErrorMessage(new Exception(marker), "1.2.3.4", true)));
+            Assert.True(RemoteUpdater.ErrorLogger()(RemoteUpdater.ErrorMessage(new Exception(marker), "1.2.3.4", false)));
+
+            Assert.Contains("UserVisible exception\nRALRALIO version: 1.2.3.4", StandIns.NewFileWith(reporterSite, reporterBefore, marker));
+            Assert.Contains("NonVisible exception", StandIns.NewFileWith(updaterSite, updaterBefore, marker));
+        }
+
+        [Fact]
+        public void InstallNoticeIsMailed()
+        {
+            var mail = StandIns.Folder("mail");
+            var before = Directory.GetFiles(mail);
+            var product = "Product " + Guid.NewGuid();
+            InstallUtils.NotifyInstall(product);
+            Assert.NotNull(StandIns.NewFileWith(mail, before, product + " install from"));
+        }
+
+        [Fact]
+        public void NewerUpdateOnTheSiteIsDownloaded()
+        {
+            var site = StandIns.Folder("ftp", "updates");
+            foreach (var f in Directory.GetFiles(site))
+                File.Delete(f);
+            Directory.CreateDirectory(UpdateDownloader.UpdatesFolder);
+            foreach (var f in Directory.GetFiles(UpdateDownloader.UpdatesFolder))
+                File.Delete(f);
+            using (var zip = new ZipFile())
+            {
+                zip.AddEntry("which-version.txt", "2.0.0.1");
+                zip.Save(Path.Combine(site, "2.0.0.1.zip"));
+            }
+            File.WriteAllText(Path.Combine(site, "notes.txt"), "not an update");
+            Action<string> log = s => { };
+
+            Assert.True(UpdateDownloader.RemoteUpdateAvailable(log, "localupdateuser", "localupdateuserpassword"));
+            UpdateDownloader.DownloadUpdateToTempFolder(log, "localupdateuser", "localupdateuserpassword");
+
+            Assert.Equal(new Version("2.0.0.1"), UpdateDownloader.GetCurrentLocalVersion().Version);
+            Assert.False(UpdateDownloader.RemoteUpdateAvailable(log, "localupdateuser", "localupdateuserpassword"));
+        }
+    }
+}
