@@ -36,25 +36,22 @@ namespace RALRALIO.Tests
         {
             var reporterSite = StandIns.Folder("ftp", "errors-reporter");
             var updaterSite = StandIns.Folder("ftp", "errors-updater");
-            var reporterBefore = Directory.GetFiles(reporterSite);
-            var updaterBefore = Directory.GetFiles(updaterSite);
             var marker = Guid.NewGuid().ToString();
 
             Assert.True(ErrorReporter.ErrorLogger()(ErrorReporter.ErrorMessage(new Exception(marker), "1.2.3.4", true)));
             Assert.True(RemoteUpdater.ErrorLogger()(RemoteUpdater.ErrorMessage(new Exception(marker), "1.2.3.4", false)));
 
-            Assert.Contains("UserVisible exception\nRALRALIO version: 1.2.3.4", StandIns.NewFileWith(reporterSite, reporterBefore, marker));
-            Assert.Contains("NonVisible exception", StandIns.NewFileWith(updaterSite, updaterBefore, marker));
+            Assert.Contains("UserVisible exception\nRALRALIO version: 1.2.3.4", StandIns.FileWith(reporterSite, marker));
+            Assert.Contains("NonVisible exception", StandIns.FileWith(updaterSite, marker));
         }
 
         [Fact]
         public void InstallNoticeIsMailed()
         {
             var mail = StandIns.Folder("mail");
-            var before = Directory.GetFiles(mail);
             var product = "Product " + Guid.NewGuid();
             InstallUtils.NotifyInstall(product);
-            Assert.NotNull(StandIns.NewFileWith(mail, before, product + " install from"));
+            Assert.NotNull(StandIns.FileWith(mail, product + " install from"));
         }
 
         [Fact]

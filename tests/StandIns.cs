@@ -18,13 +18,13 @@ namespace RALRALIO.Tests
         }
 
         /// <summary>
-        /// Waits up to ten seconds for a file in the folder that was not there before and holds the text.
+        /// Waits up to ten seconds for a file in the folder that holds the text; returns its content.
         /// </summary>
-        public static string NewFileWith(string folder, string[] before, string text)
+        public static string FileWith(string folder, string text)
         {
             for (int i = 0; i < 100; i++)
             {
-                foreach (var f in Directory.GetFiles(folder).Except(before))
+                foreach (var f in Directory.GetFiles(folder))
                 {
                     var content = File.ReadAllText(f);
                     if (content.Contains(text))

@@ -80,7 +80,7 @@ namespace AlexPilotti.FTPS.Client
                 {
                     uploaded = true;
                     Position = 0;
-                    if (client.UploadStream(this, remoteFileName) != FtpStatus.Success)
+                    if (client.UploadStream(this, remoteFileName, FtpRemoteExists.NoCheck) != FtpStatus.Success)
                         throw new IOException("Could not upload " + remoteFileName);
                 }
                 base.Dispose(disposing);
