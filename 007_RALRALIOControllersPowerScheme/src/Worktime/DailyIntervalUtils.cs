@@ -15,25 +15,27 @@ namespace RALRALIO.Controllers.PowerScheme.Worktime
         {
             if (sch.intervals.Any())
             {
-                var weekIntervals = sch.intervals.OrderBy(i => i);
+                var weekIntervals = sch.intervals.OrderBy(i => i.Start.Day).ThenBy(i => i.Start.Time);
 
                 var all = weekIntervals.Cycle();
                 var lastInterval = weekIntervals.Last();
+                var firstWeek = weekIntervals.Count();
                 // An interval that wraps past the end of the week also covers the start of the
                 // week, so its tail is added first to cover a time early in the week.
                 if (lastInterval.CrossWeek())
                 {
                     all = all.Prepend(new WeekInterval(TimeOfWeek.Min, lastInterval.End));
+                    firstWeek++;
                 }
                 var nowTimeOfWeek = new TimeOfWeek(now.DayOfWeek, now.TimeOfDay);
-                // Drops intervals that ended before now; the first one kept is either running now
-                // or the next one to come.
-                all = all.SkipWhile(i => nowTimeOfWeek > i.End);
+                // Drops this week's intervals that ended before now and are not running; the first
+                // one kept is either running now or the next one to come, next week at the latest.
+                all = all.SkipWhile((i, n) => n < firstWeek && nowTimeOfWeek > i.End && !i.Contains(nowTimeOfWeek));
                 var firstInterval = all.First();
 
                 // If now falls inside the first interval, its start lies in the past, so stepping
-                // back a week from the next such start lets it resolve to the current occurrence.
-                var prev = firstInterval.Contains(nowTimeOfWeek) ? ForwardFromTo(now, firstInterval.Start).AddDays(-7) : now;
+                // back a week (and a tick) from the next such start lets it resolve to the current occurrence.
+                var prev = firstInterval.Contains(nowTimeOfWeek) ? ForwardFromTo(now, firstInterval.Start).AddDays(-7).AddTicks(-1) : now;
                 foreach (var i in all)
                 {
                     var nextIntervalStart = ForwardFromTo(prev, i.Start);
