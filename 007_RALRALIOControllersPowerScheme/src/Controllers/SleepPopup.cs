@@ -149,11 +149,12 @@ namespace RALRALIO.Controllers.PowerScheme.Controllers
         {
             lock (locker)
             {
-                done = true;
-                // Closing via the window counts as a postponement. Other close reasons keep
-                // whatever result is already set.
-                if (e.CloseReason == CloseReason.UserClosing)
+                // Closing via the window before a decision counts as a postponement. Other close
+                // reasons, and a decision already made (Mono reports its close as UserClosing too),
+                // keep whatever result is already set.
+                if (e.CloseReason == CloseReason.UserClosing && !done)
                     DialogResult = DialogResult.Cancel;
+                done = true;
             }
         }
     }
