@@ -27,12 +27,22 @@ namespace RALRALIO.Utils.CPU
         public StateReader(CPU cpu)
         {
             this.StatusAddress = cpu.StatusMSRIdx;
+        }
 
-            ManagementScope scope = new ManagementScope("\\\\localhost\\root\\cimv2");
-            // Excluding '_Total' keeps only per-core rows, so the maximum below is taken over
-            // single cores.
-            ObjectQuery query = new ObjectQuery("select Name,PercentProcessorTime from Win32_PerfFormattedData_PerfOS_Processor where not Name='_Total'");
-            this.searcher = new ManagementObjectSearcher(scope, query);
+        /// <summary>
+        /// Made on first use, so that the status register can be read where WMI is missing.
+        /// </summary>
+        private ManagementObjectSearcher Searcher()
+        {
+            if (this.searcher == null)
+            {
+                ManagementScope scope = new ManagementScope("\\\\localhost\\root\\cimv2");
+                // Excluding '_Total' keeps only per-core rows, so the maximum below is taken over
+                // single cores.
+                ObjectQuery query = new ObjectQuery("select Name,PercentProcessorTime from Win32_PerfFormattedData_PerfOS_Processor where not Name='_Total'");
+                this.searcher = new ManagementObjectSearcher(scope, query);
+            }
+            return this.searcher;
         }
 
         /// <summary>
@@ -57,7 +67,7 @@ namespace RALRALIO.Utils.CPU
         {
             List<CPULoad> cpuLoads = new List<CPULoad>();
 
-            var collection = searcher.Get();
+            var collection = Searcher().Get();
             foreach (var result in collection)
             {
                 // The cast expects PercentProcessorTime to come back boxed as UInt64.
