@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Ionic.Zip;
 using RALRALIO.Utils.ErrorReporting;
 using RALRALIO.Utils.InstallUtils;
 using RALRALIO.Utils.Licensing;
@@ -52,30 +51,6 @@ namespace RALRALIO.Tests
             var product = "Product " + Guid.NewGuid();
             InstallUtils.NotifyInstall(product);
             Assert.NotNull(StandIns.FileWith(mail, product + " install from"));
-        }
-
-        [Fact]
-        public void NewerUpdateOnTheSiteIsDownloaded()
-        {
-            var site = StandIns.Folder("ftp", "updates");
-            foreach (var f in Directory.GetFiles(site))
-                File.Delete(f);
-            Directory.CreateDirectory(UpdateDownloader.UpdatesFolder);
-            foreach (var f in Directory.GetFiles(UpdateDownloader.UpdatesFolder))
-                File.Delete(f);
-            using (var zip = new ZipFile())
-            {
-                zip.AddEntry("which-version.txt", "2.0.0.1");
-                zip.Save(Path.Combine(site, "2.0.0.1.zip"));
-            }
-            File.WriteAllText(Path.Combine(site, "notes.txt"), "not an update");
-            Action<string> log = s => { };
-
-            Assert.True(UpdateDownloader.RemoteUpdateAvailable(log, "localupdateuser", "localupdateuserpassword"));
-            UpdateDownloader.DownloadUpdateToTempFolder(log, "localupdateuser", "localupdateuserpassword");
-
-            Assert.Equal(new Version("2.0.0.1"), UpdateDownloader.GetCurrentLocalVersion().Version);
-            Assert.False(UpdateDownloader.RemoteUpdateAvailable(log, "localupdateuser", "localupdateuserpassword"));
         }
     }
 }

@@ -1,0 +1,90 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Ionic.Zip;
+using RALRALIO.Apps.Sandman.Client.Restarter;
+using RALRALIO.Utils.Updater;
+using RALRALIO.Utils.UpdateUtils;
+using Xunit;
+
+namespace RALRALIO.Tests
+{
+    [Collection("machine state")]
+    public class UpdateTests
+    {
+        // The updater service, in this process: it registers RemoteUpdater on tcp://localhost:8085.
+        static readonly UpdaterService service = new UpdaterService();
+
+        static void Clean()
+        {
+            var site = StandIns.Folder("ftp", "updates");
+            foreach (var f in Directory.GetFiles(site))
+                File.Delete(f);
+            if (Directory.Exists(UpdateDownloader.UpdatesFolder))
+                Directory.Delete(UpdateDownloader.UpdatesFolder, true);
+            Directory.CreateDirectory(UpdateDownloader.UpdatesFolder);
+            File.Delete(UpdateDownloader.VersionFile);
+            File.Delete(Path.Combine(UpdateDownloader.AppFolder, "which-version.txt"));
+        }
+
+        static void PutUpdateOnTheSite(string version)
+        {
+            using (var zip = new ZipFile())
+            {
+                zip.AddEntry("which-version.txt", version);
+                zip.Save(Path.Combine(StandIns.Folder("ftp", "updates"), version + ".zip"));
+            }
+        }
+
+        [Fact]
+        public void ServiceDownloadsANewerUpdateAndTheRestarterAppliesIt()
+        {
+            Clean();
+            try
+            {
+                PutUpdateOnTheSite("1.0.0.7");
+                PutUpdateOnTheSite("3.0.0.1");
+                File.WriteAllText(Path.Combine(StandIns.Folder("ftp", "updates"), "notes.txt"), "not an update");
+                string error = null;
+                UpdateeUtils.TryDownloadUpdates(s => true, e => error = e.ToString(), "localupdateuser", "localupdateuserpassword");
+                Assert.Null(error);
+                Assert.Equal(new[] { Path.Combine(UpdateDownloader.UpdatesFolder, "3.0.0.1.zip") }, Directory.GetFiles(UpdateDownloader.UpdatesFolder));
+                Assert.True(UpdateeUtils.ShouldUpdate());
+
+                // The restarter waits for the program to end, has the service apply the update and starts the program again.
+                var program = Process.Start("sleep", "1");
+                var restarted = Path.GetTempFileName();
+                File.Delete(restarted);
+                Assert.Equal(0, Restarter.Main(new[] { program.Id.ToString(), "/bin/touch", restarted }));
+                Assert.True(program.HasExited);
+                Assert.Equal("3.0.0.1", File.ReadAllText(Path.Combine(UpdateDownloader.AppFolder, "which-version.txt")));
+                Assert.Equal(new Version("3.0.0.1"), UpdateDownloader.RunningVersion());
+                Assert.False(UpdateeUtils.ShouldUpdate());
+                for (int i = 0; i < 50 && !File.Exists(restarted); i++)
+                    Thread.Sleep(100);
+                Assert.True(File.Exists(restarted));
+                File.Delete(restarted);
+            }
+            finally
+            {
+                Clean();
+            }
+        }
+
+        [Fact]
+        public void RestarterNeedsAProcessIdAndAProgram()
+        {
+            Assert.Equal(1, Restarter.Main(new[] { "123" }));
+            Assert.Equal(1, Restarter.Main(new[] { "scheduler", "/bin/true" }));
+        }
+
+        [Fact]
+        public void HighestVersionedUpdateFileIsChosen()
+        {
+            var highest = UpdateDownloader.HighestVersionedUpdateFile(new[] { "1.0.0.9.zip", "notes.txt", "1.0.0.10.zip", "0.9.zip" }, s => { });
+            Assert.Equal("1.0.0.10.zip", highest.Name);
+            Assert.Equal(new Version("0.0.0.0"), UpdateDownloader.HighestVersionedUpdateFile(new[] { "readme" }, s => { }).Version);
+        }
+    }
+}
