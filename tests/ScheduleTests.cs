@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using RALRALIO.Controllers.PowerScheme;
+using RALRALIO.Controllers.PowerScheme.OutlookSync;
 using RALRALIO.Controllers.PowerScheme.Worktime;
 using RALRALIO.Utils.DataStructures;
 using Xunit;
@@ -72,6 +73,27 @@ namespace RALRALIO.Tests
             var lateLunch = new ConstantWeeklyLunchSuggester(new DailyInterval(TimeSpan.FromHours(15), TimeSpan.FromHours(17)));
             var joined = DowntimeSuggester.MergeSuggestions(new DowntimeSuggester[] { work, lateLunch }, now).First();
             Assert.Equal(new DowntimeSuggestion(monday.AddHours(15), monday.AddDays(1).AddHours(8), lateLunch), joined);
+        }
+
+        class Appointment : Microsoft.Office.Interop.Outlook.AppointmentItem
+        {
+            public DateTime Start { get; set; }
+            public DateTime End { get; set; }
+        }
+
+        [Fact]
+        public void OutlookAppointmentsBecomeDowntimes()
+        {
+            var outlook = new OutlookSuggester(new[]
+            {
+                new Appointment { Start = monday.AddHours(10), End = monday.AddHours(11) },
+                new Appointment { Start = monday.AddHours(15), End = monday.AddHours(17) },
+            });
+            var work = new ConstantWeeklyWorktimeSuggester(new DailyInterval(TimeSpan.FromHours(8), TimeSpan.FromHours(16)));
+            var merged = DowntimeSuggester.MergeSuggestions(new DowntimeSuggester[] { work, outlook }, monday.AddHours(9)).Take(2).ToList();
+            Assert.Equal(new DowntimeSuggestion(monday.AddHours(10), monday.AddHours(11), outlook), merged[0]);
+            Assert.Equal(new DowntimeSuggestion(monday.AddHours(15), monday.AddDays(1).AddHours(8), outlook), merged[1]);
+            Assert.Equal(DateTime.MaxValue, OutlookSuggester.MkNeverSuggester().Suggestions(monday).First().Start);
         }
 
         [Fact]

@@ -73,6 +73,38 @@ namespace RALRALIO.Tests
         }
 
         [Fact]
+        public void FailedUpdateCheckIsReportedAndAnnounced()
+        {
+            var program = typeof(RALRALIO.Apps.Sandman.Client.LocalSandman.LocalPersistence).Assembly
+                .GetType("RALRALIO.Apps.Sandman.Client.LocalSandman.Program");
+            var showUpdateError = Path.Combine(RALRALIO.Apps.Sandman.Client.LocalSandman.LocalPersistence.LocalPersistDir, "show_update_error.txt");
+            var site = StandIns.Folder("ftp", "updates");
+            var away = site + "-away";
+            RALRALIO.Apps.Sandman.Client.LocalSandman.LocalPersistence.InitLocal();
+            File.WriteAllText(showUpdateError, "");
+            File.SetLastWriteTime(showUpdateError, DateTime.Now.AddDays(-4));
+            foreach (var report in Directory.GetFiles(StandIns.Folder("ftp", "errors-reporter")))
+                File.Delete(report);
+            Directory.Move(site, away);
+            try
+            {
+                var gui = new RALRALIO.Apps.Sandman.Client.GUI.GUI(RALRALIO.Controllers.PowerScheme.Worktime.Schedule.DefaultSchedule(), "Scheduler", false);
+                string caption = null;
+                Dialogs.Answer(() => program.GetMethod("SafeDownloadUpdates").Invoke(null, new object[] { gui }),
+                    form => { caption = form.Text; Dialogs.Click(form, "OK"); });
+                gui.Dispose();
+                Assert.Equal("Updating failed", caption);
+                Assert.Contains("NonVisible exception", StandIns.FileWith(StandIns.Folder("ftp", "errors-reporter"), "Unlicensed Scheduler"));
+                Assert.True(File.GetLastWriteTime(showUpdateError) > DateTime.Now.AddMinutes(-1));
+            }
+            finally
+            {
+                Directory.Move(away, site);
+                File.Delete(showUpdateError);
+            }
+        }
+
+        [Fact]
         public void RestarterNeedsAProcessIdAndAProgram()
         {
             Assert.Equal(1, Restarter.Main(new[] { "123" }));
