@@ -114,7 +114,8 @@ namespace RALRALIO.Tests
             });
             var wakes = calls.Where(line => line.StartsWith("SetWaitableTimer")).ToList();
             Assert.Equal(3, wakes.Count);
-            Assert.Contains("wake=" + DateTime.Now.AddMinutes(1).ToString("yyyy-MM-dd HH:mm"), wakes[1]);
+            var testWake = DateTime.ParseExact(wakes[1].Substring(wakes[1].IndexOf("wake=") + 5, 19), "yyyy-MM-dd HH:mm:ss", null);
+            Assert.InRange(testWake, DateTime.Now.AddSeconds(50), DateTime.Now.AddSeconds(61));
             Assert.Equal(wakes[0].Substring(wakes[0].IndexOf("wake=")), wakes[2].Substring(wakes[2].IndexOf("wake=")));
             Assert.True(calls.ToList().FindIndex(l => l.StartsWith("SetSuspendState hibernate=1")) > calls.ToList().IndexOf(wakes[1]));
         }
