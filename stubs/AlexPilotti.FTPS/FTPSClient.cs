@@ -15,12 +15,9 @@ namespace AlexPilotti.FTPS.Client
     [Flags]
     public enum ESSLSupportMode
     {
-        ClearText = 0,
-        ControlChannelRequested = 1,
-        ControlChannelRequired = 2,
-        DataChannelRequested = 4,
-        DataChannelRequired = 8,
-        All = ControlChannelRequired | DataChannelRequired
+        ControlChannelRequired = 1,
+        DataChannelRequested = 2,
+        All = ControlChannelRequired | DataChannelRequested
     }
 
     public class FTPSClient : IDisposable
@@ -30,9 +27,8 @@ namespace AlexPilotti.FTPS.Client
         public void Connect(string hostname, NetworkCredential credential, ESSLSupportMode sslSupportMode)
         {
             client = new FtpClient(hostname, credential);
-            client.Config.EncryptionMode = sslSupportMode == ESSLSupportMode.ClearText ? FtpEncryptionMode.None : FtpEncryptionMode.Explicit;
-            client.Config.DataConnectionEncryption =
-                (sslSupportMode & (ESSLSupportMode.DataChannelRequested | ESSLSupportMode.DataChannelRequired)) != 0;
+            client.Config.EncryptionMode = FtpEncryptionMode.Explicit;
+            client.Config.DataConnectionEncryption = (sslSupportMode & ESSLSupportMode.DataChannelRequested) != 0;
             client.ValidateCertificate += (control, e) => e.Accept = e.PolicyErrors == SslPolicyErrors.None;
             client.Connect();
         }

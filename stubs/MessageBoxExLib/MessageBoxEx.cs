@@ -1,15 +1,15 @@
 // Stand-in for the MessageBoxEx library (served by no registry): only the members the product calls.
-// A real Windows Forms dialog; Show returns the pressed button's name ("Ok", "Cancel", ...), or
-// "Timeout" when Timeout milliseconds pass without an answer and TimeoutResult is Timeout.
+// A real Windows Forms dialog; Show returns the pressed button's name ("Ok", "Cancel"), or "Timeout"
+// when Timeout milliseconds pass without an answer.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
 
 namespace Utils.MessageBoxExLib
 {
-    public enum MessageBoxExIcon { None, Information, Question, Warning, Error }
+    public enum MessageBoxExIcon { Warning }
 
-    public enum TimeoutResult { Default, Cancel, Timeout }
+    public enum TimeoutResult { Timeout }
 
     public static class MessageBoxExManager
     {
@@ -76,7 +76,7 @@ namespace Utils.MessageBoxExLib
                 timer.Tick += (sender, e) =>
                 {
                     timer.Stop();
-                    result = TimeoutResult == TimeoutResult.Timeout ? "Timeout" : "Cancel";
+                    result = "Timeout";
                     form.Close();
                 };
                 timer.Start();

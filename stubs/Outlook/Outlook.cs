@@ -5,9 +5,9 @@ using System.Collections;
 
 namespace Microsoft.Office.Interop.Outlook
 {
-    public enum OlFolderDisplayMode { olFolderDisplayNormal = 0, olFolderDisplayFolderOnly = 1, olFolderDisplayNoNavigation = 2 }
+    public enum OlFolderDisplayMode { olFolderDisplayNormal = 0 }
 
-    public enum OlItemType { olMailItem = 0, olAppointmentItem = 1 }
+    public enum OlItemType { olAppointmentItem = 1 }
 
     public interface Application
     {
