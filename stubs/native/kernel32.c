@@ -37,5 +37,6 @@ EXPORT int CloseHandle(void *handle)
 
 EXPORT void *LocalFree(void *mem)
 {
+    call_log("LocalFree mem=%p", mem);
     return 0;
 }
