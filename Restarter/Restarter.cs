@@ -19,14 +19,9 @@ namespace RALRALIO.Apps.Sandman.Client.Restarter
         {
             try
             {
-                int pid;
-                if (args.Length < 2 || !int.TryParse(args[0], out pid))
-                {
-                    Log("Usage: Restarter.exe <pid> \"<executable>\" \"<arguments>\"", EventLogEntryType.Error);
-                    return 1;
-                }
+                int pid = int.Parse(args[0]);
                 string executable = args[1];
-                string arguments = args.Length > 2 ? args[2] : "";
+                string arguments = args[2];
 
                 Log("Waiting for process " + pid + " to end", EventLogEntryType.Information);
                 WaitForExit(pid);

@@ -111,6 +111,9 @@ namespace RALRALIO.Tests
         {
             var empty = new LiberalSchedule();
             Assert.Equal(new[] { new WeekInterval(TimeOfWeek.Min, TimeOfWeek.Max) }, empty.Holes());
+            // the empty week's hole holds Saturday too
+            var saturdayMorning = new WeekInterval(At(DayOfWeek.Saturday, 10), At(DayOfWeek.Saturday, 11));
+            Assert.Equal(new[] { saturdayMorning }, empty.Add(saturdayMorning).intervals);
 
             var night = new WeekInterval(At(DayOfWeek.Monday, 18), At(DayOfWeek.Tuesday, 7));
             var weekend = new WeekInterval(At(DayOfWeek.Friday, 18), At(DayOfWeek.Monday, 7));
@@ -127,6 +130,9 @@ namespace RALRALIO.Tests
             var next = DailyIntervalUtils.WeeklyRecurringSuggestions(saturday, suggester, schedule).Take(2).ToList();
             Assert.Equal(new DowntimeSuggestion(monday.AddDays(4).AddHours(18), monday.AddDays(7).AddHours(7), suggester), next[0]);
             Assert.Equal(new DowntimeSuggestion(monday.AddDays(7).AddHours(18), monday.AddDays(8).AddHours(7), suggester), next[1]);
+            // before the weekend in the week: this week's weekend comes next
+            var wednesday = DailyIntervalUtils.WeeklyRecurringSuggestions(monday.AddDays(2).AddHours(12), suggester, schedule).First();
+            Assert.Equal(new DowntimeSuggestion(monday.AddDays(4).AddHours(18), monday.AddDays(7).AddHours(7), suggester), wednesday);
             // inside Monday's night
             var mondayNight = DailyIntervalUtils.WeeklyRecurringSuggestions(monday.AddHours(20), suggester, schedule).First();
             Assert.Equal(new DowntimeSuggestion(monday.AddHours(18), monday.AddDays(1).AddHours(7), suggester), mondayNight);

@@ -1,10 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Threading;
 using System.Windows.Forms;
 using RALRALIO.Apps.Sandman.Client.GUI;
 using RALRALIO.Apps.Sandman.Client.LocalSandman;
 using RALRALIO.Controllers.PowerScheme.Worktime;
+using RALRALIO.Utils.Licensing;
 using Xunit;
 
 namespace RALRALIO.Tests
@@ -12,40 +15,89 @@ namespace RALRALIO.Tests
     [Collection("machine state")]
     public class SchedulerTests
     {
+        /// <summary>
+        /// Runs the Scheduler's Main as its exe does, on an STA thread, answering its windows.
+        /// </summary>
+        static void RunScheduler(params Action<Form>[] steps)
+        {
+            Exception failure = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    Dialogs.Answer(() => typeof(GUI).Assembly.EntryPoint.Invoke(null, null), steps);
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (failure != null)
+                throw new Exception("The Scheduler failed", failure);
+        }
+
         [Fact]
-        public void SavedEditReachesPersistenceAndComesBack()
+        public void SchedulerSavesAnEditAndRearmsTheWakeTimer()
         {
             LocalPersistence.InitLocal();
             var saved = File.ReadAllText(LocalPersistence.LocalPersistFile);
+            File.Delete(LicenseChecker.licenseFile);
+            // now is uptime, so no sleep prompt; every day is active
+            var uptime = ControllerTests.ScheduleWhereNowIs(false);
+            LocalPersistence.SaveSchedule(uptime);
+            var tomorrow = DateTime.Today.AddDays(1);
             try
             {
-                var gui = new GUI(LocalPersistence.LoadScheduleOrDefault(), "RALRALIO PC Scheduler", false);
-                Assert.Equal("RALRALIO PC Scheduler (non-commercial version)", gui.Text);
-                Schedule ready = null;
-                gui.NewScheduleReady += s => { ready = s; LocalPersistence.SaveSchedule(s); };
-                var testPressed = false;
-                gui.TestStartPressed += () => testPressed = true;
-                gui.Show();
+                var calls = Dialogs.PowerCalls(() => RunScheduler(gui =>
+                {
+                    Assert.Equal("RALRALIO PC Scheduler (non-commercial version)", gui.Text);
+                    Dialogs.Find<CheckBox>(gui, tomorrow.DayOfWeek + "Active").Checked = false;
+                    Dialogs.Click(gui, "Save");
+                    gui.Close();
+                }));
 
-                Dialogs.Find<CheckBox>(gui, "SaturdayActive").Checked = true;
-                Dialogs.Find<ComboBox>(gui, "TuesdayOffHour").SelectedItem = 18;
-                Dialogs.Find<ComboBox>(gui, "TuesdayOnHour").SelectedItem = 17;
-                // power-on may not pass power-off: 17:00 to 18:30 leaves no power-off hour before 17
-                Assert.Equal(17, Dialogs.Find<ComboBox>(gui, "TuesdayOffHour").Items.Cast<int>().Min());
-                Assert.Equal(18, Dialogs.Find<ComboBox>(gui, "TuesdayOnHour").Items.Cast<int>().Max());
-                Dialogs.Click(gui, "Save");
-                Dialogs.Click(gui, "Test");
-                gui.Close();
-
-                Assert.True(testPressed);
                 var loaded = LocalPersistence.LoadScheduleOrDefault();
-                Assert.True(loaded.Weekly.Active[DayOfWeek.Saturday]);
-                Assert.Equal(new DailyInterval(TimeSpan.FromHours(17), TimeSpan.FromHours(18.5)), loaded.Weekly.Uptimes[DayOfWeek.Tuesday]);
-                Assert.Equal(ready.Weekly.Uptimes[DayOfWeek.Monday], loaded.Weekly.Uptimes[DayOfWeek.Monday]);
+                Assert.False(loaded.Weekly.Active[tomorrow.DayOfWeek]);
+                Assert.True(loaded.Weekly.Active[DateTime.Today.DayOfWeek]);
+                // armed for tomorrow's power-on, then re-armed for the day after's, then cancelled at the close
+                var wakes = calls.Where(line => line.StartsWith("SetWaitableTimer")).ToList();
+                Assert.Equal(2, wakes.Count);
+                Assert.Contains("wake=" + (tomorrow + uptime.Weekly.Uptimes[tomorrow.DayOfWeek].Start).ToString("yyyy-MM-dd HH:mm:ss"), wakes[0]);
+                Assert.Contains("wake=" + (tomorrow.AddDays(1) + uptime.Weekly.Uptimes[tomorrow.DayOfWeek].Start).ToString("yyyy-MM-dd HH:mm:ss"), wakes[1]);
+                var timer = wakes[1].Split(' ')[1].Substring("timer=".Length);
+                Assert.Equal(new[] { "CancelWaitableTimer timer=" + timer, "CloseHandle handle=" + timer }, calls.Skip(calls.Length - 2));
             }
             finally
             {
                 File.WriteAllText(LocalPersistence.LocalPersistFile, saved);
+            }
+        }
+
+        [Fact]
+        public void LicensedCopyStartsUnlessTheServerRefuses()
+        {
+            LicenseChecker.InitPersistDir();
+            LicenseChecker.InitFiles(new License(true, LicenseUtils.ConvertToLicenseHash("0102030405060708092D"), "uid"));
+            var proxy = WebRequest.DefaultWebProxy;
+            try
+            {
+                string message = null;
+                RunScheduler(box => { Assert.Equal("License Check failed", box.Text); message = Dialogs.MessageText(box); Dialogs.Click(box, "OK"); });
+                Assert.Contains("not valid", message);
+
+                // the licence server cannot be reached: a warning, then the licensed window
+                WebRequest.DefaultWebProxy = new WebProxy("http://localhost:9");
+                RunScheduler(box => { Assert.Equal("License warning", box.Text); message = Dialogs.MessageText(box); Dialogs.Click(box, "OK"); },
+                    gui => { Assert.Equal("RALRALIO PC Scheduler", gui.Text); gui.Close(); });
+                Assert.Contains("ConnectFailure", message);
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+                LicenseChecker.RemovePersistence();
             }
         }
 

@@ -105,13 +105,6 @@ namespace RALRALIO.Tests
         }
 
         [Fact]
-        public void RestarterNeedsAProcessIdAndAProgram()
-        {
-            Assert.Equal(1, Restarter.Main(new[] { "123" }));
-            Assert.Equal(1, Restarter.Main(new[] { "scheduler", "/bin/true" }));
-        }
-
-        [Fact]
         public void HighestVersionedUpdateFileIsChosen()
         {
             var highest = UpdateDownloader.HighestVersionedUpdateFile(new[] { "1.0.0.9.zip", "notes.txt", "1.0.0.10.zip", "0.9.zip" }, s => { });

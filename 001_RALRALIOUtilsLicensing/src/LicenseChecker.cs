@@ -171,9 +171,9 @@ namespace RALRALIO.Utils.Licensing
                     return LicenseCheckResult.ErrorResult(result.GetContent());
                 }
             }
-            catch
+            catch (Exception e)
             {
-                return LicenseCheckResult.OKResult();
+                return LicenseCheckResult.OKNotifyResult(e.Message);
             }
         }
 

@@ -10,7 +10,7 @@ namespace RALRALIO.Utils.Licensing
         /// </summary>
         public static bool CanParseHexString(string hex)
         {
-            return hex != null && hex.Length % 2 == 0 && hex.All(Uri.IsHexDigit);
+            return hex.Length % 2 == 0 && hex.All(Uri.IsHexDigit);
         }
     }
 }

@@ -34,7 +34,6 @@ namespace RALRALIO.Apps.Sandman.Client.GUI
             this.powerOffLabel = new System.Windows.Forms.Label();
             this.saveButton = new System.Windows.Forms.Button();
             this.testButton = new System.Windows.Forms.Button();
-            this.licenseLabel = new System.Windows.Forms.Label();
             this.scheduleTable.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -91,19 +90,11 @@ namespace RALRALIO.Apps.Sandman.Client.GUI
             this.testButton.UseVisualStyleBackColor = true;
             this.testButton.Click += new System.EventHandler(this.testButton_Click);
             // 
-            // licenseLabel
-            // 
-            this.licenseLabel.AutoSize = true;
-            this.licenseLabel.Location = new System.Drawing.Point(12, 250);
-            this.licenseLabel.Name = "licenseLabel";
-            this.licenseLabel.TabIndex = 3;
-            // 
             // GUI
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(360, 305);
-            this.Controls.Add(this.licenseLabel);
             this.Controls.Add(this.testButton);
             this.Controls.Add(this.saveButton);
             this.Controls.Add(this.scheduleTable);
@@ -123,6 +114,5 @@ namespace RALRALIO.Apps.Sandman.Client.GUI
         private System.Windows.Forms.Label powerOffLabel;
         private System.Windows.Forms.Button saveButton;
         private System.Windows.Forms.Button testButton;
-        private System.Windows.Forms.Label licenseLabel;
     }
 }

@@ -29,7 +29,6 @@ namespace RALRALIO.Apps.Sandman.Client.GUI
         {
             InitializeComponent();
             Text = licensed ? title : title + " (non-commercial version)";
-            licenseLabel.Text = licensed ? "Licensed version" : "Non-commercial version: not for commercial use";
             for (int i = 0; i < week.Length; i++)
                 rows[week[i]] = new DayRow(week[i], scheduleTable, i + 1);
             ShowNewSchedule(initial);

@@ -86,7 +86,7 @@ namespace RALRALIO.Controllers.PowerScheme.OutlookSync
                     // Sorting by start in ascending order is what the merge in NextAppointments
                     // relies on.
                     items.Sort("[Start]", false);
-                    return (IEnumerable<Outlook.AppointmentItem>)items;
+                    return items.Cast<Outlook.AppointmentItem>();
                 };
         }
 

@@ -28,9 +28,9 @@ namespace RALRALIO.Controllers.PowerScheme.Worktime
                     firstWeek++;
                 }
                 var nowTimeOfWeek = new TimeOfWeek(now.DayOfWeek, now.TimeOfDay);
-                // Drops this week's intervals that ended before now and are not running; the first
-                // one kept is either running now or the next one to come, next week at the latest.
-                all = all.SkipWhile((i, n) => n < firstWeek && nowTimeOfWeek > i.End && !i.Contains(nowTimeOfWeek));
+                // Drops this week's intervals that ended before now and are not running (a week-crossing
+                // one ends next week); the first one kept is either running now or the next one to come.
+                all = all.SkipWhile((i, n) => n < firstWeek && nowTimeOfWeek > i.End && !i.CrossWeek() && !i.Contains(nowTimeOfWeek));
                 var firstInterval = all.First();
 
                 // If now falls inside the first interval, its start lies in the past, so stepping

@@ -17,10 +17,11 @@ namespace RALRALIO.Controllers.PowerScheme.Worktime
         private static DayOfWeek minDay = (DayOfWeek)days.Min();
         private static DayOfWeek maxDay = (DayOfWeek)days.Max();
         /// <summary>
-        /// Because Sunday is the lowest enum value, Min is Sunday 00:00 and Max is Saturday 00:00.
+        /// Because Sunday is the lowest enum value, Min is Sunday 00:00 and Max is the week's last moment,
+        /// Saturday at the last time under one day.
         /// </summary>
         public static TimeOfWeek Min = new TimeOfWeek(minDay, TimeSpan.Zero);
-        public static TimeOfWeek Max = new TimeOfWeek(maxDay, TimeSpan.Zero);
+        public static TimeOfWeek Max = new TimeOfWeek(maxDay, TimeSpan.FromDays(1) - TimeSpan.FromTicks(1));
         public DayOfWeek Day { get; private set; }
         public TimeSpan Time { get; private set; }
 
