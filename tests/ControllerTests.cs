@@ -62,10 +62,23 @@ namespace RALRALIO.Tests
             Assert.Equal(TimeSpan.FromHours(1), popup.selectedPostponement);
         }
 
+        static void CheckInUptime()
+        {
+            CrispSleepController.CheckState("Test", new VariableWeeklyWorktimeSuggester(ScheduleWhereNowIs(false)));
+        }
+
         [Fact]
         public void CrispSleepPromptHibernatesOnlyInDowntime()
         {
-            var calls = Dialogs.PowerCalls(() => CrispSleepController.CheckState("Test", new VariableWeeklyWorktimeSuggester(ScheduleWhereNowIs(false))));
+            // the first check, where no controller has run yet, enables hibernation
+            var fresh = AppDomain.CreateDomain("fresh", null, AppDomain.CurrentDomain.SetupInformation);
+            var calls = Dialogs.PowerCalls(() => fresh.DoCallBack(CheckInUptime));
+            AppDomain.Unload(fresh);
+            Assert.Equal(new[] { "CallNtPowerInformation level=10 input=1" }, calls);
+
+            // here (once this line has started the controller) a check in uptime calls nothing
+            CrispSleepController.postponement = TimeSpan.Zero;
+            calls = Dialogs.PowerCalls(CheckInUptime);
             Assert.Empty(calls);
 
             calls = Dialogs.PowerCalls(() => Dialogs.Answer(
@@ -73,8 +86,8 @@ namespace RALRALIO.Tests
                 form => Dialogs.Click(form, "Shut down now")));
             Assert.Contains("SetSuspendState hibernate=1 forceCritical=0 disableWakeEvent=0", calls);
 
-            // postponed by 15 minutes: not asked again at once
-            CrispSleepController.postponement = TimeSpan.Zero;
+            // postponed again by 15 minutes, after an earlier postponement ran out: not asked again at once
+            CrispSleepController.postponement = TimeSpan.FromMinutes(1);
             var downtime = new VariableWeeklyWorktimeSuggester(ScheduleWhereNowIs(true));
             calls = Dialogs.PowerCalls(() => Dialogs.Answer(() => CrispSleepController.CheckState("Test", downtime),
                 form => Dialogs.Click(form, "Postpone by:")));

@@ -87,6 +87,8 @@ namespace RALRALIO.Tests
             Assert.True(controller.ControlSignal(70) > 80);
             var middle = controller.ControlSignal(40);
             Assert.InRange(middle, 45, 55);
+            var steps = new FuzzyController<double, int>(new[] { new Rule<double, int>(t => 1, d => d <= 50 ? 1 : 0) }, Enumerable.Range(0, 101));
+            Assert.Equal(25, steps.ControlSignal(0));
 
             Assert.Contains("Could not parse rule: TR 0 5", Assert.Throws<Exception>(() => RuleParser.ParseRules(new[] { "TR 0 5 -> LT 1 2" }).ToList()).Message);
             Assert.Throws<Exception>(() => RuleParser.ParseRules(new[] { "LT 1 2" }).ToList());

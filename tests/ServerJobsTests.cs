@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using RALRALIO.Utils.ErrorReporting;
 using RALRALIO.Utils.UpdateUtils;
 using Xunit;
@@ -20,6 +22,9 @@ namespace RALRALIO.Tests
 
             Assert.Contains("UserVisible exception\nRALRALIO version: 1.2.3.4", StandIns.FileWith(reporterSite, marker));
             Assert.Contains("NonVisible exception", StandIns.FileWith(updaterSite, marker));
+            // named without the time's colons
+            Assert.All(new[] { reporterSite, updaterSite }, site =>
+                Assert.DoesNotContain(":", Path.GetFileName(Directory.GetFiles(site).Single(f => File.ReadAllText(f).Contains(marker)))));
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Ionic.Zip;
 using RALRALIO.Apps.Sandman.Client.Restarter;
@@ -28,23 +29,36 @@ namespace RALRALIO.Tests
             File.Delete(Path.Combine(UpdateDownloader.AppFolder, "which-version.txt"));
         }
 
-        static void PutUpdateOnTheSite(string version)
+        static string CommandLine(string proc)
+        {
+            try
+            {
+                return File.ReadAllText(Path.Combine(proc, "cmdline"));
+            }
+            catch (IOException)
+            {
+                return "";
+            }
+        }
+
+        static void PutUpdate(string folder, string version)
         {
             using (var zip = new ZipFile())
             {
                 zip.AddEntry("which-version.txt", version);
-                zip.Save(Path.Combine(StandIns.Folder("ftp", "updates"), version + ".zip"));
+                zip.Save(Path.Combine(folder, version + ".zip"));
             }
         }
 
         [Fact]
         public void ServiceDownloadsANewerUpdateAndTheRestarterAppliesIt()
         {
+            string again = null;
             Clean();
             try
             {
-                PutUpdateOnTheSite("1.0.0.7");
-                PutUpdateOnTheSite("3.0.0.1");
+                PutUpdate(StandIns.Folder("ftp", "updates"), "1.0.0.7");
+                PutUpdate(StandIns.Folder("ftp", "updates"), "3.0.0.1");
                 File.WriteAllText(Path.Combine(StandIns.Folder("ftp", "updates"), "notes.txt"), "not an update");
                 string error = null;
                 UpdateeUtils.TryDownloadUpdates(s => true, e => error = e.ToString(), "localupdateuser", "localupdateuserpassword");
@@ -65,9 +79,29 @@ namespace RALRALIO.Tests
                     Thread.Sleep(100);
                 Assert.True(File.Exists(restarted));
                 File.Delete(restarted);
+
+                // The Scheduler, started from another folder with an argument, restarts through the restarter with it.
+                PutUpdate(UpdateDownloader.UpdatesFolder, "3.0.0.2");
+                var schedulerExe = Path.Combine(UpdateDownloader.AppFolder, "RALRALIO.Apps.Sandman.Client.LocalSandman.exe");
+                var scheduler = Process.Start(new ProcessStartInfo("mono", "\"" + schedulerExe + "\" --from-elsewhere")
+                    { WorkingDirectory = Path.GetTempPath(), UseShellExecute = false });
+                var exited = scheduler.WaitForExit(30000);
+                if (!exited)
+                    scheduler.Kill();
+                Assert.True(exited);
+                for (int i = 0; i < 100 && again == null; i++)
+                {
+                    Thread.Sleep(100);
+                    again = Directory.GetDirectories("/proc").FirstOrDefault(p => p != "/proc/" + scheduler.Id &&
+                        CommandLine(p).Split('\0').Skip(1).SequenceEqual(new[] { schedulerExe, "--from-elsewhere", "" }));
+                }
+                Assert.NotNull(again);
+                Assert.Equal("3.0.0.2", File.ReadAllText(Path.Combine(UpdateDownloader.AppFolder, "which-version.txt")));
             }
             finally
             {
+                if (again != null)
+                    Process.GetProcessById(int.Parse(Path.GetFileName(again))).Kill();
                 Clean();
             }
         }

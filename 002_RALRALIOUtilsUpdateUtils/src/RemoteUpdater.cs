@@ -1,5 +1,6 @@
 using Ionic.Zip;
 using System;
+using System.Configuration;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Linq;
@@ -116,7 +117,7 @@ namespace RALRALIO.Utils.UpdateUtils {
                     using(var client = new FTPSClient()) {
                         var now = DateTime.Now;
                         client.Connect( errorHost, new NetworkCredential( errorUser, errorPassword ), ESSLSupportMode.All );
-                        var name = ( ComputerID() + "_" + now.ToShortDateString() + "_" + now.ToShortTimeString() ).Replace( '/', '-' ); // a date with slashes names no folder
+                        var name = ( ComputerID() + "_" + now.ToShortDateString() + "_" + now.ToShortTimeString() ).Replace( '/', '-' ).Replace( ':', '-' ); // a date with slashes names no folder, a time with colons no file
                         using(var fs = client.PutFile( name ))
                         using(var sw = new StreamWriter( fs )){
                             sw.Write( msg );
@@ -137,8 +138,10 @@ namespace RALRALIO.Utils.UpdateUtils {
                 select nic.GetPhysicalAddress().ToString() ).DefaultIfEmpty( Guid.NewGuid().ToString() ).First();
         }
 
-        static string errorUser = "<error-ftp-user>";
-        static string errorPassword = "<error-ftp-password>";
+        // The error site's account is a setting of this library's .config file.
+        static KeyValueConfigurationCollection settings = ConfigurationManager.OpenExeConfiguration( typeof( RemoteUpdater ).Assembly.Location ).AppSettings.Settings;
+        static string errorUser = settings[ "errorUser" ]?.Value;
+        static string errorPassword = settings[ "errorPassword" ]?.Value;
         static string errorHost = "error.updates.example";
 
         private static string ReadLicenseFile() {

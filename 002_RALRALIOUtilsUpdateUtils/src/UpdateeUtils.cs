@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Net.NetworkInformation;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
@@ -16,11 +17,11 @@ namespace RALRALIO.Utils.UpdateUtils {
 		
 		public static void UpdateAndRestart() {
             Process thisProcess = Process.GetCurrentProcess();
-            string ralralioArgs = thisProcess.StartInfo.Arguments;
-			string dir = Directory.GetCurrentDirectory();
+            string ralralioArgs = string.Join( " ", Environment.GetCommandLineArgs().Skip( 1 ) );
+			string dir = UpdateDownloader.AppFolder;
 			string executable = Path.Combine( dir, thisProcess.ProcessName ) + ".exe";
 			int pid = thisProcess.Id;
-            ProcessStartInfo pi = new ProcessStartInfo( "Restarter.exe" );
+            ProcessStartInfo pi = new ProcessStartInfo( Path.Combine( dir, "Restarter.exe" ) );
             pi.Arguments = pid + " \"" + executable +  "\" \"" + ralralioArgs + "\"";
             pi.CreateNoWindow = true;
             pi.WindowStyle = ProcessWindowStyle.Hidden;

@@ -1,6 +1,7 @@
 namespace RALRALIO.Utils.InstallUtils
 {
     using System;
+    using System.Configuration;
     using System.Diagnostics;
     using System.IO;
     using System.Net;
@@ -16,6 +17,9 @@ namespace RALRALIO.Utils.InstallUtils
     /// </summary>
     public class InstallUtils
     {
+        // The mail account is a setting of this library's .config file.
+        private static KeyValueConfigurationCollection settings = ConfigurationManager.OpenExeConfiguration(typeof(InstallUtils).Assembly.Location).AppSettings.Settings;
+
         /// <summary>
         /// Asks for information from the user about why they are uninstalling
         /// Sends that information to RALRALIO
@@ -145,10 +149,13 @@ namespace RALRALIO.Utils.InstallUtils
                     + "Reason from user:\n"
                     + reason;
                 // Port 587 with EnableSsl uses STARTTLS on the submission port.
-                SmtpClient smtp = new SmtpClient("smtp.gmail.com", 587);
-                smtp.EnableSsl = true;
-                smtp.Credentials = new NetworkCredential("SMTP_USERNAME", "SMTP_PASSWORD");
-                smtp.Send(mail);
+                using (mail)
+                using (SmtpClient smtp = new SmtpClient("smtp.gmail.com", 587))
+                {
+                    smtp.EnableSsl = true;
+                    smtp.Credentials = new NetworkCredential(settings["smtpUser"]?.Value, settings["smtpPassword"]?.Value);
+                    smtp.Send(mail);
+                }
             }
             catch (Exception)
             {
@@ -171,10 +178,13 @@ namespace RALRALIO.Utils.InstallUtils
                 mail.Body = "Install of " + product + ":\n"
                     + "ID: " + ID + "\n"
                     + "Time: " + System.DateTime.Now.ToUniversalTime().ToString();
-                SmtpClient smtp = new SmtpClient("smtp.gmail.com", 587);
-                smtp.EnableSsl = true;
-                smtp.Credentials = new NetworkCredential("SMTP_USERNAME", "SMTP_PASSWORD");
-                smtp.Send(mail);
+                using (mail)
+                using (SmtpClient smtp = new SmtpClient("smtp.gmail.com", 587))
+                {
+                    smtp.EnableSsl = true;
+                    smtp.Credentials = new NetworkCredential(settings["smtpUser"]?.Value, settings["smtpPassword"]?.Value);
+                    smtp.Send(mail);
+                }
             }
             catch (Exception)
             {

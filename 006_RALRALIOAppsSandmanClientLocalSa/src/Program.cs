@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Linq;
 using System.Diagnostics;
 using System.Windows.Forms;
@@ -26,8 +27,10 @@ namespace RALRALIO.Apps.Sandman.Client.LocalSandman
 {
     static class Program
     {
-        public static string updateUser = "localupdateuser";
-        public static string updatePassword = "localupdateuserpassword";
+        // The update site's account is a setting of this program's .config file.
+        private static KeyValueConfigurationCollection settings = ConfigurationManager.OpenExeConfiguration(typeof(Program).Assembly.Location).AppSettings.Settings;
+        public static string updateUser = settings["updateUser"]?.Value;
+        public static string updatePassword = settings["updatePassword"]?.Value;
 
         private static string showUpdateErrorFile = Path.Combine(
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "RALRALIO"),

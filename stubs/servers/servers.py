@@ -16,7 +16,7 @@ from pyftpdlib.servers import FTPServer
 state = sys.argv[1]
 pem = os.path.join(state, "tls", "server.pem")
 
-# The users and passwords the product's code names, each with its own folder.
+# The users and passwords of the product's settings (its .config files), each with its own folder.
 FTP_USERS = {
     "updates": ("localupdateuser", "localupdateuserpassword", "elr"),
     "errors-updater": ("<error-ftp-user>", "<error-ftp-password>", "elw"),

@@ -124,7 +124,7 @@ namespace RALRALIO.Utils.CPU {
         /// </summary>
         public IEnumerable<string> cpuProps() {
             var ret = new List<string>();
-            var moc = mos.Get();
+            using (var moc = mos.Get())
             foreach (var mo in moc) {
                 var props = mo.Properties;
                 foreach (var pdt in props) {

@@ -29,8 +29,8 @@ namespace RALRALIO.Utils.CPU
         {
             for (int i = 0; i < processorCount; i++)
             {
-                // 1<<i is an int shift, so the mask only covers processors 0 to 31.
-                UIntPtr affinity = (UIntPtr)(1<<i);
+                // 1UL<<i is a 64-bit shift, so the mask covers processors 0 to 63.
+                UIntPtr affinity = (UIntPtr)(1UL<<i);
                 UIntPtr prevAffinity = SetThreadAffinityMask(GetCurrentThread(), affinity);
 
                 // The pause gives the scheduler time to move the thread onto the chosen processor

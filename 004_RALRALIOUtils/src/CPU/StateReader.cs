@@ -67,7 +67,7 @@ namespace RALRALIO.Utils.CPU
         {
             List<CPULoad> cpuLoads = new List<CPULoad>();
 
-            var collection = Searcher().Get();
+            using (var collection = Searcher().Get())
             foreach (var result in collection)
             {
                 // The cast expects PercentProcessorTime to come back boxed as UInt64.

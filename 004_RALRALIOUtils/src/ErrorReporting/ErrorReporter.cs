@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -8,8 +9,10 @@ using AlexPilotti.FTPS.Client;
 
 namespace RALRALIO.Utils.ErrorReporting {
     public class ErrorReporter {
-        private static string errorUser = "erroruser";
-        private static string errorPassword = "<ERROR_FTP_PASSWORD>";
+        // The error site's account is a setting of this library's .config file.
+        private static KeyValueConfigurationCollection settings = ConfigurationManager.OpenExeConfiguration(typeof(ErrorReporter).Assembly.Location).AppSettings.Settings;
+        private static string errorUser = settings["errorUser"]?.Value;
+        private static string errorPassword = settings["errorPassword"]?.Value;
         private static string errorHost = "error.ralralio.example";
 
 
@@ -46,7 +49,7 @@ namespace RALRALIO.Utils.ErrorReporting {
                         // The file name is built from the machine ID and the local short date and
                         // time, so two reports from one machine within the same minute get the
                         // same name.
-                        string name = (ComputerID() + "_" + ts.ToShortDateString() + "_" + ts.ToShortTimeString()).Replace('/', '-'); // a date with slashes names no folder
+                        string name = (ComputerID() + "_" + ts.ToShortDateString() + "_" + ts.ToShortTimeString()).Replace('/', '-').Replace(':', '-'); // a date with slashes names no folder, a time with colons no file
                         using (Stream putStream = client.PutFile(name))
                         using (StreamWriter sw = new StreamWriter(putStream)) {
                             sw.Write(msg);

@@ -30,17 +30,20 @@ namespace RALRALIO.Utils.Fan
         }
         /// <summary>
         /// Read-modify-write: bits outside mask keep their read value, bits inside come from val.
-        /// The read and write are separately locked, so another writer may slip between them.
+        /// The read and write are locked together, so no other writer slips between them.
         /// </summary>
         public bool OutB(uint reg, uint val, uint mask)
         {
-            byte local_val;
-            byte local_mask = Convert.ToByte(mask);
-            bool success = InB(reg, out local_val); //read old data and mask it 
-            byte val_m_newval = (byte)(~local_mask & local_val);//clear new masked value before ored
-            byte new_val = (byte)(Convert.ToByte(val) & (uint)local_mask);  //new val AND mask (bits in new val which we want to write)
-            success &= OutB(reg, (uint)(val_m_newval | new_val));//write new value to output
-            return success;
+            lock (locker)
+            {
+                byte local_val;
+                byte local_mask = Convert.ToByte(mask);
+                bool success = InB(reg, out local_val); //read old data and mask it 
+                byte val_m_newval = (byte)(~local_mask & local_val);//clear new masked value before ored
+                byte new_val = (byte)(Convert.ToByte(val) & (uint)local_mask);  //new val AND mask (bits in new val which we want to write)
+                success &= OutB(reg, (uint)(val_m_newval | new_val));//write new value to output
+                return success;
+            }
         }
 
         /// <summary>

@@ -61,7 +61,7 @@ namespace RALRALIO.Utils.FuzzyLogic
 
         private NumDenom Folder(NumDenom nd, Func<O, double> func, O evalAt)
         {
-            Double evalAtnum = (double) Convert.ChangeType(evalAt, typeof(O));
+            Double evalAtnum = Convert.ToDouble(evalAt);
 
             double value = func(evalAt);
             Double acNum = nd.Num;

@@ -23,9 +23,14 @@ namespace RALRALIO.Utils.GUI
             form.Focus();
             form.BringToFront();
             form.TopMost = true;
-            T ret = f(form);
-            form.Dispose();
-            return ret;
+            try
+            {
+                return f(form);
+            }
+            finally
+            {
+                form.Dispose();
+            }
         }
     }
 }

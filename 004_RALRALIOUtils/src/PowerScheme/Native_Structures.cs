@@ -87,9 +87,9 @@ namespace RALRALIO.Utils.PowerScheme {
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct SYSTEM_POWER_LEVEL {
         /// <summary>
-        /// Three Spare bytes follow the Enable flag. Under Pack = 1, the marshalled size of the
-        /// bool decides where BatteryLevel lands.
+        /// Three Spare bytes follow the one-byte Enable flag, so BatteryLevel lands at offset 4.
         /// </summary>
+        [MarshalAs(UnmanagedType.U1)]
         public bool Enable;
         [MarshalAs(UnmanagedType.ByValArray, SizeConst = 3)]
         public byte[] Spare;

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json;
@@ -22,6 +23,11 @@ namespace RALRALIO.Controllers.PowerScheme.Controllers {
 		/// Stops a second popup while the modal dialog is still open.
 		/// </summary>
 		public static bool asking = false;
+
+		static CrispSleepController() {
+			// A static member of this class does not start SleepController's own static setup.
+			RuntimeHelpers.RunClassConstructor(typeof(SleepController).TypeHandle);
+		}
 		
 		public static void CheckState(string headline, params DowntimeSuggester[] suggesters) {
 			
@@ -44,8 +50,9 @@ namespace RALRALIO.Controllers.PowerScheme.Controllers {
 					postponement = DateTime.Now - suggestion.Start + TimeSpan.FromMinutes(10);
 				}		
 				else			
-					postponement += DateTime.Now - suggestion.Start + dlg.selectedPostponement;
+					postponement = DateTime.Now - suggestion.Start + dlg.selectedPostponement;
 				
+				dlg.Dispose();
 				asking = false;
 			}
 		}

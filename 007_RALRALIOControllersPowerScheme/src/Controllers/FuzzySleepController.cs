@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using RALRALIO.Utils;
@@ -54,6 +55,8 @@ namespace RALRALIO.Controllers.PowerScheme.Controllers {
 		{
 			// Empty handler so IdleCheckStart can be raised without a null check.
 			IdleCheckStart += _ => { };
+			// A static member of this class does not start SleepController's own static setup.
+			RuntimeHelpers.RunClassConstructor(typeof(SleepController).TypeHandle);
 		}
 
 		public static void CheckState(params DowntimeSuggester[] suggesters) {

@@ -65,15 +65,15 @@ namespace RALRALIO.Controllers.PowerScheme.Controllers
                     done = true;
                     this.MyVoidInvoke(() => { DialogResult = DialogResult.OK; });
                 }
-                else
+                else if (!done)
                 {
                     this.MyVoidInvoke(() =>
                         {
                             SetTimeLabel(timeLeft);
                         });
                     // A new one-shot timer is started only after this tick is handled, so ticks
-                    // never overlap. The field then holds the latest timer, which is the one the
-                    // buttons stop.
+                    // never overlap, and only until a decision is made, so a tick that was already
+                    // waiting when the buttons stopped the timer, or the window closed, ends the chain.
                     SetTimer();
                 }
             }

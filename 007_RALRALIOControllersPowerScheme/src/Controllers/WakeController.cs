@@ -46,12 +46,14 @@ namespace RALRALIO.Controllers.PowerScheme.Controllers {
         }
 
         public static void DisableWake() {
-            if (wakeTimer != IntPtr.Zero)
-                Power.CancelWaitableTimer(wakeTimer);
+            lock (locker) {
+                if (wakeTimer != IntPtr.Zero)
+                    Power.CancelWaitableTimer(wakeTimer);
 
-            wakeTimer = IntPtr.Zero;
-            // Resetting to InitialWake makes the next SetWakeTime call always arm a new timer.
-            oldWake = InitialWake;
+                wakeTimer = IntPtr.Zero;
+                // Resetting to InitialWake makes the next SetWakeTime call always arm a new timer.
+                oldWake = InitialWake;
+            }
         }
     }
 

@@ -222,9 +222,9 @@ namespace RALRALIO.Utils.Fan.Chips
                 }
                 else
                 {
-                    // In DC mode a 6-bit level sits in bits 2 to 7. Duty 1.0 rounds to 64, and
-                    // shifting it left by 2 gives 256, which the Byte cast turns into 0.
-                    dutyReg = (Byte) (Convert.ToByte(Math.Round(duty * 64)) << 2);
+                    // In DC mode a 6-bit level sits in bits 2 to 7. Duty 1.0 rounds to 64, which
+                    // is held at the top level 63, as shifting 64 left by 2 would wrap to 0.
+                    dutyReg = (Byte) (Convert.ToByte(Math.Min(63, Math.Round(duty * 64))) << 2);
                     this.devIO.OutB(this.prms.dutyReg, dutyReg, 0xFC); // set bits 2..7
                 }
             }
