@@ -155,8 +155,7 @@ namespace RALRALIO.Utils.UpdateUtils {
 			try {
 				using( var client = new FTPSClient() ) {
 					client.Connect( updateSite, new NetworkCredential( user, pw ), ESSLSupportMode.All );
-					var lst = client.GetDirectoryList().Select( ( i ) => i.Name );
-					files = from l in lst select l;
+					files = client.GetDirectoryList().Select( ( i ) => i.Name );
 				}
 			} catch( Exception e ) {
 				logger( e.ToString() );

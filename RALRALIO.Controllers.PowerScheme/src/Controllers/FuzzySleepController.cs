@@ -130,9 +130,9 @@ namespace RALRALIO.Controllers.PowerScheme.Controllers {
 			{
 				var trackedTime = lastInputInfo.dwTime;
 				var tickCount = Environment.TickCount;
-				// Both tick counts are cast to int before subtracting, so the difference stays
-				// right across the roughly 49.7 day tick wrap.
-				millis = ((int)tickCount) - ((int)trackedTime);
+				// The tracked tick count is cast to int, as Environment.TickCount is, before
+				// subtracting, so the difference stays right across the roughly 49.7 day tick wrap.
+				millis = tickCount - ((int)trackedTime);
 			}
 			else { millis = 0; }
 

@@ -26,7 +26,7 @@ namespace RALRALIO.Controllers.PowerScheme.Controllers {
                 // passed; otherwise the running timer is left alone.
                 if (now > oldWake || newWake != oldWake) {
                     Power.CancelWaitableTimer(wakeTimer);
-                    wakeTimer = Power.SetWakeAt(newWake); ;
+                    wakeTimer = Power.SetWakeAt(newWake);
                     oldWake = newWake;
                 }
 

@@ -160,7 +160,7 @@ namespace RALRALIO.Controllers.PowerScheme.Worktime {
             alist.Add(new JProperty("weekly", Weekly.ToJSON()));
             alist.Add(new JProperty("maintenance", Maintenance.ToJSON()));
             // The version is written as a long; FromJSON reads it back with Value<int>.
-            alist.Add(new JProperty(VERSION_KEY, new JValue((long)VERSION)));
+            alist.Add(new JProperty(VERSION_KEY, new JValue(VERSION)));
             return alist;
         }
 

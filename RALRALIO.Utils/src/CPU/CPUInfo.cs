@@ -80,7 +80,7 @@ namespace RALRALIO.Utils.CPU {
             var regs = CPUID(0x00000001);
             // Bits 12 and 13 of leaf 1 EAX hold the processor type. The two-bit mask keeps the
             // value between 0 and 3, so the default branch is never reached.
-            UInt32 type = (UInt32)((regs.EAX >> 12) & Convert.ToUInt32("00000000000000000000000000000011", 2));
+            UInt32 type = (regs.EAX >> 12) & Convert.ToUInt32("00000000000000000000000000000011", 2);
             switch (type) {
                 case 0:
                     return "Original OEM processor";

@@ -51,7 +51,7 @@ namespace RALRALIO.Utils.CPU
         /// </summary>
         public float ReadCPULoad()
         {
-            return (float) LoadPerCPU().Max(load => (float) load.load);
+            return LoadPerCPU().Max(load => (float) load.load);
         }
 
         public ModelSpecificRegister ReadStatusRegister()

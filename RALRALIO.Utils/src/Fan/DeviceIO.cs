@@ -58,7 +58,7 @@ namespace RALRALIO.Utils.Fan
             bool success = InB(index0, out b0);
             success &= InB(index1, out b1);
             // First register is the high byte: 0x12 then 0x34 yields 0x1234.
-            val = (UInt16)((uint)b0 << 8 | (uint)b1);
+            val = (UInt16)((uint)b0 << 8 | b1);
             return success;
         }
         public bool InB(uint reg, out byte val)

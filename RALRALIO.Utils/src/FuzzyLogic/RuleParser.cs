@@ -31,9 +31,7 @@ namespace RALRALIO.Utils.FuzzyLogic
                 // as a parse error.
                 var outputToks = tokens.SkipWhile(tk => !tk.Equals(InOutSep)).Skip(1);
 
-                Rule<double, double> rule = new Rule<double, double>(ParseFunc(inputToks), ParseFunc(outputToks));
-
-                return rule;
+                return new Rule<double, double>(ParseFunc(inputToks), ParseFunc(outputToks));
             }
             catch (Exception)
             {

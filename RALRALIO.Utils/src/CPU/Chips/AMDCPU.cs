@@ -30,13 +30,13 @@ namespace RALRALIO.Utils.CPU.Chips
         /// </summary>
         private static PerformanceState ParsePState(uint pState)
         {
-            uint fid = (uint)((pState & 0x0000003f) >> 0);
-            uint vid = (uint)((pState & 0x000007c0) >> 6);
-            uint vst = (uint)((pState & 0x0003f800) >> 11);
-            uint mvs = (uint)((pState & 0x000c0000) >> 18);
-            uint pllt = (uint)((pState & 0x07f00000) >> 20);
-            uint rvo = (uint)((pState & 0x30000000) >> 28);
-            uint irt = (uint)((pState & 0xc0000000) >> 30);
+            uint fid = (pState & 0x0000003f) >> 0;
+            uint vid = (pState & 0x000007c0) >> 6;
+            uint vst = (pState & 0x0003f800) >> 11;
+            uint mvs = (pState & 0x000c0000) >> 18;
+            uint pllt = (pState & 0x07f00000) >> 20;
+            uint rvo = (pState & 0x30000000) >> 28;
+            uint irt = (pState & 0xc0000000) >> 30;
             return new PerformanceState(fid, vid, vst, mvs, pllt, rvo, irt);
         }
 

@@ -88,28 +88,27 @@ namespace RALRALIO.Utils.CPU.Chips {
             uint flo = (uint)(Math.Floor(mul));
             // A fraction within 0.001 of zero counts as a whole number. Any other fraction sets
             // the 0x40 half flag, so 9.5 gives 0x49, and 9.3 also gives 0x49.
-            uint extra = (deltaEquals(mul - flo, 0.0, 1e-3)) ? ((uint)(0)) : ((uint)(0x40));
+            uint extra = (deltaEquals(mul - flo, 0.0, 1e-3)) ? 0u : 0x40u;
             return (flo | extra);
         }
 
         public override double FID2Mul(uint fid) {
-            uint extraMask = (uint)(0x40);
+            uint extraMask = 0x40;
             bool hasExtra = (fid & extraMask) == extraMask;
             // Clears the half flag, so 0x49 gives 9, and then adds 0.5 to make 9.5.
             uint flo = fid & (~extraMask);
             double extra = (hasExtra) ? (0.5) : (0.0);
-            double ret = flo + extra;
-            return ret;
+            return flo + extra;
         }
 
         public override uint CurrentVID(ModelSpecificRegister statusMSR) {
             // The VID is read from 6 bits only, bits 0 to 5.
-            return (statusMSR.low & ((uint)0x3F));
+            return (statusMSR.low & 0x3F);
         }
 
         public override uint CurrentFID(ModelSpecificRegister statusMSR) {
             // The FID is read from bits 8 to 15, so the 0x40 half flag is included.
-            return ((statusMSR.low >> 8) & ((uint)0xFF));
+            return ((statusMSR.low >> 8) & 0xFF);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace RALRALIO.Utils.Fan.Chips
             {
                 // Only bits inside dutyMask 0x7F are replaced; the top bit of the duty register
                 // keeps its old value.
-                devIO.OutB(dutyReg, (uint)DutyToReg(duty), dutyMask);
+                devIO.OutB(dutyReg, DutyToReg(duty), dutyMask);
             }
 
             protected override double ReadDuty()
