@@ -32,14 +32,14 @@ namespace RALRALIO.Utils.UpdateUtils {
 		public static void RegisterChannelToUpdateService() {
 			UpdateLogger.Log( "Registering RemoteUpdater channel with name " + channelName, EventLogEntryType.Information );
             bool ensureuniquename = false;
-            BinaryServerFormatterSinkProvider pd = new BinaryServerFormatterSinkProvider();
-            pd.TypeFilterLevel = TypeFilterLevel.Low;
+            BinaryServerFormatterSinkProvider provider = new BinaryServerFormatterSinkProvider();
+            provider.TypeFilterLevel = TypeFilterLevel.Low;
             IDictionary dict = new Hashtable();
 		    dict["port"] = SERVERPORT;
             dict["typeFilterLevel"] = TypeFilterLevel.Low;
             dict["name"] = channelName;
             dict["rejectRemoteRequests"] = true;
-            IChannel channel = new TcpChannel( dict, null, pd );
+            IChannel channel = new TcpChannel( dict, null, provider );
 			try {
 				ChannelServices.RegisterChannel( channel, ensureuniquename );
 			}
@@ -49,12 +49,12 @@ namespace RALRALIO.Utils.UpdateUtils {
 			}
 		}
 
-        private static Action<string> __LogInfo = (string msg) => UpdateLogger.Log( msg, EventLogEntryType.Information );
+        private static Action<string> LogInfo = (string msg) => UpdateLogger.Log( msg, EventLogEntryType.Information );
 
         public void CheckForUpdate(string user, string pw) {
-            if( UpdateDownloader.RemoteUpdateAvailable( __LogInfo, user, pw ) ) {
-                __LogInfo( "updates available, going to download" );
-                UpdateDownloader.DownloadUpdateToTempFolder( __LogInfo, user, pw );
+            if( UpdateDownloader.RemoteUpdateAvailable( LogInfo, user, pw ) ) {
+                LogInfo( "updates available, going to download" );
+                UpdateDownloader.DownloadUpdateToTempFolder( LogInfo, user, pw );
             }
         }
 

@@ -36,12 +36,12 @@ namespace RALRALIO.Utils.Fan
         {
             lock (locker)
             {
-                byte local_val;
-                byte local_mask = Convert.ToByte(mask);
-                bool success = InB(reg, out local_val); //read old data and mask it 
-                byte val_m_newval = (byte)(~local_mask & local_val);//clear new masked value before ored
-                byte new_val = (byte)(Convert.ToByte(val) & (uint)local_mask);  //new val AND mask (bits in new val which we want to write)
-                success &= OutB(reg, (uint)(val_m_newval | new_val));//write new value to output
+                byte oldVal;
+                byte byteMask = Convert.ToByte(mask);
+                bool success = InB(reg, out oldVal); //read old data and mask it 
+                byte keptBits = (byte)(~byteMask & oldVal);//clear new masked value before ored
+                byte newBits = (byte)(Convert.ToByte(val) & byteMask);  //new val AND mask (bits in new val which we want to write)
+                success &= OutB(reg, (uint)(keptBits | newBits));//write new value to output
                 return success;
             }
         }

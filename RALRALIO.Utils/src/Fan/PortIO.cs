@@ -20,10 +20,10 @@ namespace RALRALIO.Utils.Fan
         /// </summary>
         public unsafe static bool ReadByte(UInt16 port, out Byte val)
         {
-            Byte rs;
-            var b = PortIO.read_port_b(port, &rs);
-            val = rs;
-            return b;
+            Byte read;
+            var success = PortIO.read_port_b(port, &read);
+            val = read;
+            return success;
         }
 
         public static bool WriteByte(UInt16 port, Byte val)

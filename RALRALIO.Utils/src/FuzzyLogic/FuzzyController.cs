@@ -38,7 +38,7 @@ namespace RALRALIO.Utils.FuzzyLogic
 
             // The result is the pointwise maximum of all rule outputs, starting from zero; with no
             // rules it is zero everywhere.
-            Func<O, double> aggregateOutput = outs.Aggregate(ZeroFunc(), (func, acc) => MaxFunc(func, acc));
+            Func<O, double> aggregateOutput = outs.Aggregate(ZeroFunc(), (acc, func) => MaxFunc(acc, func));
 
             // Discrete centroid: Num = sum of mu(x)*x and Denom = sum of mu(x). For example, mu
             // 0.5 at x=20 and 1 at x=40 gives 50/1.5 = 33.3.
@@ -61,16 +61,11 @@ namespace RALRALIO.Utils.FuzzyLogic
 
         private NumDenom Folder(NumDenom nd, Func<O, double> func, O evalAt)
         {
-            Double evalAtnum = Convert.ToDouble(evalAt);
+            Double evalAtNum = Convert.ToDouble(evalAt);
 
             double value = func(evalAt);
-            Double acNum = nd.Num;
-            Double acDenom = nd.Denom;
 
-            Double num = acNum + value * evalAtnum;
-            Double denom = acDenom + value;
-
-            return new NumDenom(num, denom);
+            return new NumDenom(nd.Num + value * evalAtNum, nd.Denom + value);
         }
     }
 }

@@ -43,7 +43,7 @@ namespace RALRALIO.Utils.FuzzyLogic
 
         private static Func<double, double> ParseFunc(IEnumerable<string> tokens)
         {
-            var fused = new Dictionary<string, Func<IEnumerable<double>, Func<double, double>>>()
+            var functions = new Dictionary<string, Func<IEnumerable<double>, Func<double, double>>>()
             {
                 { "LT", InitLowTrapeze },
                 { "MT", InitMidTrapeze },
@@ -58,7 +58,7 @@ namespace RALRALIO.Utils.FuzzyLogic
             var parameters = tokens.Skip(1).Select(i => Double.Parse(i, new System.Globalization.CultureInfo("en-us", false)));
 
             // An unknown function name throws KeyNotFoundException.
-            return fused[name](parameters);
+            return functions[name](parameters);
         }
 
         private static Func<double, double> InitHighTrapeze(IEnumerable<double> ps)

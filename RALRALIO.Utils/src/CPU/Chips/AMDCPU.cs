@@ -50,8 +50,8 @@ namespace RALRALIO.Utils.CPU.Chips
             if (CurrentFID(reader.ReadStatusRegister()) != goal.FID)
             {
 
-                uint rvoFID = RvoVID(goal, reader.ReadStatusRegister());
-                MultipleVIDTransition(rvoFID, reader, writer, goal, kac);
+                uint rvoVID = RvoVID(goal, reader.ReadStatusRegister());
+                MultipleVIDTransition(rvoVID, reader, writer, goal, kac);
                 MultipleFIDTransition(goal.FID, reader, writer, goal, kac);
                 MultipleVIDTransition(goal.VID, reader, writer, goal, kac);
             }
@@ -144,16 +144,16 @@ namespace RALRALIO.Utils.CPU.Chips
         {
             // TimeSpan counts 100 ns ticks, so 200 ticks per VST unit is 20 microseconds each; VST
             // 5 waits 100 microseconds.
-            long vstMicroSecs = 20 * VST * 10;
-            return new TimeSpan(vstMicroSecs);
+            long vstTicks = 20 * VST * 10;
+            return new TimeSpan(vstTicks);
         }
 
         /// Isochronous relief time
         private TimeSpan IsochronousReliefTime(uint IRT)
         {
             // 100 ticks times 2^IRT: IRT 2 gives 400 ticks, 40 microseconds.
-            long irtMicroSecs = 10 * MathExtension.IntPow(2, IRT) * 10;
-            return new TimeSpan(irtMicroSecs);
+            long irtTicks = 10 * MathExtension.IntPow(2, IRT) * 10;
+            return new TimeSpan(irtTicks);
         }
 
         private bool FidVidPending(ModelSpecificRegister statusMSR)
@@ -249,12 +249,12 @@ namespace RALRALIO.Utils.CPU.Chips
 
         public uint RvoVID(PerformanceState goal, ModelSpecificRegister statusMSR)
         {
-            uint temp = CurrentVID(statusMSR); //CurrentVID
+            uint currentVID = CurrentVID(statusMSR);
             // Takes the smaller of current and goal VID; subtracting RVO underflows unsigned if
             // that value is below RVO.
-            uint maxMinVID = temp < goal.VID ? (temp) : goal.VID;
+            uint lowerVID = currentVID < goal.VID ? currentVID : goal.VID;
 
-            return maxMinVID - goal.RVO;
+            return lowerVID - goal.RVO;
         }
 
         public override uint CurrentVID(ModelSpecificRegister statusMSR)
